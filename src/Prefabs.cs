@@ -271,6 +271,7 @@ public class Prefabs {
         DropdownSlot("End", header);
         MakeButton("Remove", header, "Remove");
         Node("Conditions", item.transform);
+        ruleMenu.ruleItemPrefab = item.gameObject;
         item.right = Blank("Right");
         item.down = Blank("Down");
 
