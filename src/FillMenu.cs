@@ -134,7 +134,7 @@ public class FillMenu : MonoBehaviour {
 	/// </summary>
 	string TruncatePercent(float f, int numDecimalPlaces) {
 		int numDigits = Mathf.FloorToInt(f).ToString().Length;
-		string s = f.ToString();
+		string s = f.ToString("0.######");
 
 		int strLen = s.Length;
 		int maxLen = numDecimalPlaces + numDigits + (numDecimalPlaces == 0 ? 0 : 1);

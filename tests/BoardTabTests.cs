@@ -139,4 +139,102 @@ public class BoardTabTests {
         game.Do("wait 1");
         Assert.Equal(4, Ones().Length);
     }
+
+    static int Count(int state) {
+        return Game.Board().Cast<int>().Count(v => v == state);
+    }
+
+    static Color ColorOf(string name) {
+        return Game.All().First(go => go.name == name).GetComponent<Image>().color;
+    }
+
+    [Fact]
+    public void FillMenuCapsTheSharesScalesThemByTheTotalAndFills() {
+        Game game = Open("Brians Brain");
+        game.Do("click Fill", "click Fill");
+        Assert.Single(Game.All(), go => go.name == "FillPopup(Clone)");
+        Assert.Equal(3, Game.All().Count(go => go.name == "FillOption(Clone)"));
+
+        game.Do("slide Share#2 0.7", "slide Share#3 0.5", "slide Total 0.5");
+        Assert.Equal(0.3f, Game.All().Where(go => go.name == "Share").ElementAt(2).GetComponent<Slider>().value, 5);
+        Assert.Contains("70% Fading(35% total) ", Game.Texts());
+        Assert.Contains("30% On(15% total) ", Game.Texts());
+        Assert.Contains("0.0% Unused(0.0% total)", Game.Texts());
+
+        game.Do("click Fill#2");
+        Assert.DoesNotContain(Game.All(), go => go.name == "FillPopup(Clone)");
+        Assert.InRange(Count(1), 1344 - 150, 1344 + 150);
+        Assert.InRange(Count(2), 576 - 150, 576 + 150);
+        Draw(game, 1, (5, 40));
+        Assert.Equal(1, Game.Board()[5, 40]);
+    }
+
+    [Fact]
+    public void FillMenuCancelAndBackdropCloseWithoutFilling() {
+        Game game = Open("Brians Brain");
+        game.Do("click Fill", "slide Share#3 1", "click Cancel", "click Fill", "slide Share#3 1", "click Backdrop");
+        Assert.DoesNotContain(Game.All(), go => go.name == "FillPopup(Clone)");
+        Assert.Equal(0, Count(2));
+        game.Do("click Fill");
+        Assert.Single(Game.All(), go => go.name == "FillPopup(Clone)");
+    }
+
+    [Fact]
+    public void ChoosingABrushMovesTheIndicatorAndColoursTheDrawButton() {
+        Game game = Open("Brians Brain");
+        Assert.Equal(3, Game.All().Count(go => go.name == "BrushOption(Clone)"));
+        game.Do("click Draw", "click BrushOption#3");
+        Assert.Equal("BrushOption(Clone)", Game.Find<BrushOptionPanel>().transform.GetChild(2).name);
+        Assert.Equal(1, Game.Find<BrushOptionPanel>().transform.GetChild(2).childCount);
+        game.Do("click Move");
+        Assert.Equal(new Color(1, 0, 0), ColorOf("Draw(Clone)"));
+    }
+
+    [Fact]
+    public void ManualDrawModeDrawsAndMoveModePans() {
+        Game game = Open("Game Of Life");
+        CameraScript cam = Camera.main.GetComponent<CameraScript>();
+        game.Do("touch 540 960 640 960");
+        Assert.Equal(0, Count(1));
+        Assert.True(cam.CamProperties.wPosPercent < 0.5f);
+
+        game.Do("click Draw", "click BrushOption#2", "touch 540 960 640 960");
+        Assert.Equal(2, Count(1));
+        Assert.Equal(1f, Game.All().First(go => go.name == "BrushOptions").GetComponent<CanvasGroup>().alpha);
+
+        game.Do("touch 540 300", "touch 540 1800");
+        Assert.Equal(2, Count(1));
+    }
+
+    [Fact]
+    public void AutomaticDrawingDrawsWithOneFingerAndTheButtonOnlyTogglesTheBrushes() {
+        Game game = new Game();
+        game.Do("click Settings", "click Automatic", "click Done", "click Load CA", "click Game Of Life");
+        CanvasGroup brushes = Game.All().First(go => go.name == "BrushOptions").GetComponent<CanvasGroup>();
+        float shownBefore = brushes.alpha;
+        game.Do("click Draw");
+        Assert.NotEqual(shownBefore, brushes.alpha);
+        Assert.Single(Game.All(), go => go.name == "Draw(Clone)");
+        game.Do("click BrushOption#2", "touch 540 960");
+        Assert.Equal(1, Count(1));
+    }
+
+    [Fact]
+    public void PinchZoomsAndTheViewIsKeptAcrossTabsAndSaves() {
+        Game game = Open("Game Of Life");
+        CameraScript cam = Camera.main.GetComponent<CameraScript>();
+        float fullSize = Camera.main.orthographicSize;
+        game.Do("pinch 540 960 2", "touch 540 960 600 900");
+        CameraProperties view = cam.CamProperties;
+        Assert.True(view.zoomPercent > 0);
+        Assert.True(Camera.main.orthographicSize < fullSize);
+
+        game.Do("click States", "click Board");
+        Assert.Equal(view, cam.CamProperties);
+        game.Do("click More", "click Save");
+
+        game = game.Restart();
+        game.Do("click Load CA", "click Game Of Life");
+        Assert.Equal(view, Camera.main.GetComponent<CameraScript>().CamProperties);
+    }
 }
