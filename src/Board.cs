@@ -61,17 +61,17 @@ public class Board {
 
         board = new int[w * h];
 
-        // The integer division happens before the cast, so xStart and xEnd are always equal and
-        // odd size differences lose one column.
-        int xStart = Mathf.FloorToInt((float)((w - xSize) / 2));
-        int xEnd = Mathf.CeilToInt((float)((w - xSize) / 2));
+        // The half difference is rounded apart, so an odd difference pads one more column on the
+        // right or crops one more on the left.
+        int xStart = Mathf.FloorToInt((float)(w - xSize) / 2);
+        int xEnd = Mathf.CeilToInt((float)(w - xSize) / 2);
 
-        int yBoardStart = (h - ySize) / 2;
+        int yBoardStart = Mathf.FloorToInt((float)(h - ySize) / 2);
         // A negative offset means the saved board is taller, so rows are skipped from its top
         // instead.
         int yIndexStart = yBoardStart < 0 ? -yBoardStart : 0;
         int yStart = yBoardStart > 0 ? w * yBoardStart : 0;
-        int yEnd = yBoardStart < 0 ? ySize + yBoardStart : ySize;
+        int yEnd = yBoardStart < 0 ? h - yBoardStart : ySize;
 
         for (int y = yIndexStart; y < yEnd; y++) {
             // Left padding for this row; the write index then covers the copied cells and the

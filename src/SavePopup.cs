@@ -66,12 +66,13 @@ public class SavePopup : MonoBehaviour, ISaveReplacer {
 
    private void Save() {
       manager.SaveAs(newName);
+      Camera.main.GetComponent<CameraScript>().DrawAllowed = true;
       // Destroying the parent also removes this popup, so nothing after this line can rely on it.
       Destroy(transform.parent.gameObject);
    }
 
    /// <summary>
-   /// Drawing on the board is turned back on only when the dialog closes without saving.
+   /// Drawing on the board is turned back on when the dialog closes, saved or not.
    /// </summary>
    public void CancelSave() {
       Camera.main.GetComponent<CameraScript>().DrawAllowed = true;
