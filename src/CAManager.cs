@@ -29,6 +29,7 @@ public class CAManager {
     public void DrawBoard(CAData data) {
         this.data = data;
         revertBoard = null;
+        fastForwarding = false;
         GameObject prefab = data.IsHex ? DataManager.data.HexCAPrefab : DataManager.data.SquareCAPrefab;
         grid = Object.Instantiate(prefab).GetComponent<CAGrid>();
         grid.SetupGrid(this, data);

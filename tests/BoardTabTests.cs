@@ -125,6 +125,9 @@ public class BoardTabTests {
         game.Do("click FastForward", "wait 0.25");
         Assert.Equal("FastForward", Sprite("FastForward"));
         Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+
+        game.Do("click FastForward", "click States", "click Board");
+        Assert.False(Game.Manager().IsFastForwarding());
     }
 
     [Fact]
