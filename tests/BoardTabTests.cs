@@ -6,25 +6,8 @@ using Xunit;
 
 public class BoardTabTests {
 
-    static Game Open(string preset) {
-        Game game = new Game();
-        game.Do("click Load CA", "click " + preset);
-        return game;
-    }
-
-    // Enters manual draw mode, picks the brush for a state and touches each cell.
-    static void Draw(Game game, int state, params (int x, int y)[] cells) {
-        if (!Camera.main.GetComponent<CameraScript>().DrawModeForManual) {
-            game.Do("click Draw");
-        }
-        game.Do("click BrushOption#" + (state + 1));
-        foreach (var cell in cells) {
-            game.TouchCell(cell.x, cell.y);
-        }
-    }
-
     static string Sprite(string button) {
-        return Game.All().First(go => go.name == button).GetComponent<Image>().sprite.name;
+        return Game.Named(button).GetComponent<Image>().sprite.name;
     }
 
     static (int, int)[] Ones() {
@@ -42,8 +25,8 @@ public class BoardTabTests {
 
     [Fact]
     public void PlayRunsAGameOfLifeBlinkerOneGenerationEachDelay() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (23, 40), (24, 40), (25, 40));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (23, 40), (24, 40), (25, 40));
         game.Do("click Play");
         Assert.Equal("Pause", Sprite("Play"));
 
@@ -61,10 +44,10 @@ public class BoardTabTests {
 
     [Fact]
     public void WireWorldHeadMovesAlongTheWireWithItsTail() {
-        Game game = Open("Wire World");
-        Draw(game, 3, (20, 30), (21, 30), (22, 30), (23, 30), (24, 30));
-        Draw(game, 2, (20, 30));
-        Draw(game, 1, (21, 30));
+        Game game = Game.Open("Wire World");
+        game.Draw(3, (20, 30), (21, 30), (22, 30), (23, 30), (24, 30));
+        game.Draw(2, (20, 30));
+        game.Draw(1, (21, 30));
         game.Do("click Play", "wait 0.5");
         int[,] board = Game.Board();
         Assert.Equal(new[] { 3, 2, 1, 3, 3 }, Enumerable.Range(20, 5).Select(x => board[x, 30]));
@@ -72,8 +55,8 @@ public class BoardTabTests {
 
     [Fact]
     public void BriansBrainOnCellFadesThenTurnsOff() {
-        Game game = Open("Brians Brain");
-        Draw(game, 2, (10, 30));
+        Game game = Game.Open("Brians Brain");
+        game.Draw(2, (10, 30));
         game.Do("click Play", "wait 0.5");
         Assert.Equal(1, Game.Board()[10, 30]);
         game.Do("wait 0.5");
@@ -82,9 +65,9 @@ public class BoardTabTests {
 
     [Fact]
     public void MooreCountsDiagonalsVonNeumannDoesNotAndTheEdgeDoesNotWrap() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         (int, int)[] shape = { (10, 31), (9, 30), (11, 31), (47, 20), (47, 21), (47, 22) };
-        Draw(game, 1, shape);
+        game.Draw(1, shape);
         game.Do("click Play", "wait 0.5", "click Play");
         int[,] board = Game.Board();
         Assert.Equal(1, board[10, 30]);
@@ -113,8 +96,8 @@ public class BoardTabTests {
 
     [Fact]
     public void FastForwardStepsEveryFrameUntilPressedAgain() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (23, 40), (24, 40), (25, 40));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (23, 40), (24, 40), (25, 40));
         game.Do("click FastForward");
         Assert.Equal("FastForwardSelected", Sprite("FastForward"));
         Assert.Equal("Pause", Sprite("Play"));
@@ -132,8 +115,8 @@ public class BoardTabTests {
 
     [Fact]
     public void UndoRestoresTheBoardFromWhenTheRunStarted() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (23, 40), (24, 40), (25, 40), (30, 60));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (23, 40), (24, 40), (25, 40), (30, 60));
         game.Do("click FastForward", "wait 0.1", "click Undo");
         Assert.Equal(new[] { (23, 40), (24, 40), (25, 40), (30, 60) }, Ones());
         Assert.Equal("Play", Sprite("Play"));
@@ -148,12 +131,12 @@ public class BoardTabTests {
     }
 
     static Color ColorOf(string name) {
-        return Game.All().First(go => go.name == name).GetComponent<Image>().color;
+        return Game.Named(name).GetComponent<Image>().color;
     }
 
     [Fact]
     public void FillMenuCapsTheSharesScalesThemByTheTotalAndFills() {
-        Game game = Open("Brians Brain");
+        Game game = Game.Open("Brians Brain");
         game.Do("click Fill", "click Fill");
         Assert.Single(Game.All(), go => go.name == "FillPopup(Clone)");
         Assert.Equal(3, Game.All().Count(go => go.name == "FillOption(Clone)"));
@@ -168,13 +151,13 @@ public class BoardTabTests {
         Assert.DoesNotContain(Game.All(), go => go.name == "FillPopup(Clone)");
         Assert.InRange(Count(1), 1344 - 150, 1344 + 150);
         Assert.InRange(Count(2), 576 - 150, 576 + 150);
-        Draw(game, 1, (5, 40));
+        game.Draw(1, (5, 40));
         Assert.Equal(1, Game.Board()[5, 40]);
     }
 
     [Fact]
     public void FillMenuCancelAndBackdropCloseWithoutFilling() {
-        Game game = Open("Brians Brain");
+        Game game = Game.Open("Brians Brain");
         game.Do("click Fill", "slide Share#3 1", "click Cancel", "click Fill", "slide Share#3 1", "click Backdrop");
         Assert.DoesNotContain(Game.All(), go => go.name == "FillPopup(Clone)");
         Assert.Equal(0, Count(2));
@@ -184,7 +167,7 @@ public class BoardTabTests {
 
     [Fact]
     public void ChoosingABrushMovesTheIndicatorAndColoursTheDrawButton() {
-        Game game = Open("Brians Brain");
+        Game game = Game.Open("Brians Brain");
         Assert.Equal(3, Game.All().Count(go => go.name == "BrushOption(Clone)"));
         game.Do("click Draw", "click BrushOption#3");
         Assert.Equal("BrushOption(Clone)", Game.Find<BrushOptionPanel>().transform.GetChild(2).name);
@@ -195,7 +178,7 @@ public class BoardTabTests {
 
     [Fact]
     public void ManualDrawModeDrawsAndMoveModePans() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         CameraScript cam = Camera.main.GetComponent<CameraScript>();
         game.Do("touch 540 960 640 960");
         Assert.Equal(0, Count(1));
@@ -203,7 +186,7 @@ public class BoardTabTests {
 
         game.Do("click Draw", "click BrushOption#2", "touch 540 960 640 960");
         Assert.Equal(2, Count(1));
-        Assert.Equal(1f, Game.All().First(go => go.name == "BrushOptions").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1f, Game.Named("BrushOptions").GetComponent<CanvasGroup>().alpha);
 
         game.Do("touch 540 300", "touch 540 1800");
         Assert.Equal(2, Count(1));
@@ -213,7 +196,7 @@ public class BoardTabTests {
     public void AutomaticDrawingDrawsWithOneFingerAndTheButtonOnlyTogglesTheBrushes() {
         Game game = new Game();
         game.Do("click Settings", "click Automatic", "click Done", "click Load CA", "click Game Of Life");
-        CanvasGroup brushes = Game.All().First(go => go.name == "BrushOptions").GetComponent<CanvasGroup>();
+        CanvasGroup brushes = Game.Named("BrushOptions").GetComponent<CanvasGroup>();
         float shownBefore = brushes.alpha;
         game.Do("click Draw");
         Assert.NotEqual(shownBefore, brushes.alpha);
@@ -224,7 +207,7 @@ public class BoardTabTests {
 
     [Fact]
     public void PinchZoomsAndTheViewIsKeptAcrossTabsAndSaves() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         CameraScript cam = Camera.main.GetComponent<CameraScript>();
         float fullSize = Camera.main.orthographicSize;
         game.Do("pinch 540 960 2", "touch 540 960 600 900");

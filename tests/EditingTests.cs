@@ -9,10 +9,6 @@ using Xunit;
 
 public class EditingTests {
 
-    static GameObject Named(string name) {
-        return Game.All().FirstOrDefault(go => go.name == name);
-    }
-
     [Theory]
     [InlineData(47, 80, 0, 0)]   // one column short: padded on the right
     [InlineData(49, 80, -1, 0)]  // one column over: cropped on the left
@@ -36,28 +32,14 @@ public class EditingTests {
         return Game.Find<TabMenu>().EditData;
     }
 
-    static Game Open(string preset) {
-        Game game = new Game();
-        game.Do("click Load CA", "click " + preset);
-        return game;
-    }
-
-    static void Draw(Game game, int state, params (int x, int y)[] cells) {
-        game.Do("click Draw", "click BrushOption#" + (state + 1));
-        foreach (var cell in cells) {
-            game.TouchCell(cell.x, cell.y);
-        }
-        game.Do("click Move");
-    }
-
     static Color Pixel(int x, int y) {
         return ((Texture2D)Game.Find<CAGrid>().GetComponent<Renderer>().material.mainTexture).GetPixel(x, y);
     }
 
     [Fact]
     public void LeavingTheBoardPausesItAndReturningRedrawsTheEdits() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (23, 40), (24, 40), (25, 40));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (23, 40), (24, 40), (25, 40));
         game.Do("click Play", "click States");
         Assert.True(Game.Manager().Paused);
         Assert.Null(Game.Find<CAGrid>());
@@ -67,15 +49,15 @@ public class EditingTests {
         game.Do("click Board");
         Assert.Equal(new Color(1, 1, 0), Pixel(24, 40));
         Assert.Equal(1, Game.Board()[23, 40]);
-        Assert.Equal("Play", Named("Play").GetComponent<Image>().sprite.name);
+        Assert.Equal("Play", Game.Named("Play").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
     public void StatesAreAddedRenamedRecolouredAndRemoved() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         game.Do("click States", "click Add State", "click Board");
-        Draw(game, 1, (10, 40));
-        Draw(game, 2, (11, 40));
+        game.Draw(1, (10, 40));
+        game.Draw(2, (11, 40));
         game.Do("click States");
         int counter = Edit().currColorCounter;
         game.Do("click Add State", "type StateName#4 Fire", "click Color#4", "slide Blue 0.25");
@@ -98,8 +80,8 @@ public class EditingTests {
 
     [Fact]
     public void EditedRulesDriveTheSimulation() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (23, 40));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (23, 40));
         game.Do("click Rules", "click Remove", "click Remove", "click Add Rule", "click Add Rule", "click Remove#2");
         Assert.Single(Edit().rules);
 
@@ -108,15 +90,15 @@ public class EditingTests {
             "click Quantity");
         Assert.Equal(9, Game.All().Count(go => go.name == "Option(Clone)"));
         game.Do("click 1", "click Add Condition");
-        Assert.NotNull(Named("LogicSlot(Clone)"));
+        Assert.NotNull(Game.Named("LogicSlot(Clone)"));
         game.Do("click Logic", "click OR", "click Operation#2");
         Assert.Equal(6, Game.All().Count(go => go.name == "Option(Clone)"));
         game.Do("click Background");
-        Assert.Null(Named("Option(Clone)"));
+        Assert.Null(Game.Named("Option(Clone)"));
         Assert.Equal(1, Edit().rules[0].logic);
 
         game.Do("click RemoveCondition#2");
-        Assert.Null(Named("LogicSlot(Clone)"));
+        Assert.Null(Game.Named("LogicSlot(Clone)"));
         RuleSave rule = Edit().rules[0];
         Assert.Equal((0, 1, 1, 1), (rule.start, rule.end, rule.conditions.Single().state, rule.conditions.Single().quantity));
 
@@ -130,19 +112,19 @@ public class EditingTests {
         game.Do("click New CA", "click Hexagonal", "click New Hexagonal CA", "click Rules", "click Add Rule", "click Expand",
             "click Add Condition", "click Quantity");
         Assert.Equal(7, Game.All().Count(go => go.name == "Option(Clone)"));
-        Assert.Null(Named("NeighbourhoodProperty(Clone)"));
+        Assert.Null(Game.Named("NeighbourhoodProperty(Clone)"));
     }
 
     [Fact]
     public void PropertiesResizeAroundTheCentreRenameAndSetTheDelay() {
-        Game game = Open("Game Of Life");
-        Draw(game, 1, (24, 40));
+        Game game = Game.Open("Game Of Life");
+        game.Draw(1, (24, 40));
         game.Do("click Properties", "slide Width 4", "slide Height 4", "slide Delay 1", "type NameField Bigger", "click Board");
         Assert.Equal((64, 64), (Game.Manager().Grid.Width, Game.Manager().Grid.Height));
         Assert.Equal(1, Game.Board()[32, 32]);
         Assert.Equal("Bigger", Game.Manager().GetCurrentSaveName());
 
-        Draw(game, 1, (31, 32), (33, 32));
+        game.Draw(1, (31, 32), (33, 32));
         game.Do("click Play", "wait 0.9");
         Assert.Equal(1, Game.Board()[33, 32]);
         game.Do("wait 0.1");
@@ -155,45 +137,45 @@ public class EditingTests {
 
     [Fact]
     public void OptionsMenuClosesSettlesAndReturnsToTheMainMenu() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         game.Do("click More");
         Assert.False(DrawAllowed());
         game.Do("click Close");
         Assert.True(DrawAllowed());
         game.Do("click More", "click Backdrop");
         Assert.True(DrawAllowed());
-        Assert.Null(Named("OptionsPopup(Clone)"));
+        Assert.Null(Game.Named("OptionsPopup(Clone)"));
         game.Do("click More", "click Settings", "click Done");
         Assert.True(DrawAllowed());
-        Assert.Null(Named("SettingsPopup(Clone)"));
+        Assert.Null(Game.Named("SettingsPopup(Clone)"));
 
         game.Do("click More", "click Main Menu");
         Assert.Equal(new[] { "New CA", "Load CA", "Instructions", "Settings", "Quit" }, Game.Texts());
-        Assert.Null(Named("SquareCA(Clone)"));
+        Assert.Null(Game.Named("SquareCA(Clone)"));
     }
 
     [Fact]
     public void SaveAsRefusesEmptyNamesAsksBeforeReplacingAndLetsTheBoardDrawAgain() {
-        Game game = Open("Game Of Life");
+        Game game = Game.Open("Game Of Life");
         game.Do("click More", "click Save As", "type NameField", "click Save");
-        Assert.NotNull(Named("SavePopup"));
+        Assert.NotNull(Game.Named("SavePopup"));
         game.Do("type NameField Wire World", "click Save", "click Cancel");
         Assert.Equal("Wire World", Game.All().Last(go => go.name == "NameField").GetComponent<InputField>().text);
 
         game.Do("type NameField Copy", "click Save");
-        Assert.Null(Named("SaveAsPopup(Clone)"));
+        Assert.Null(Game.Named("SaveAsPopup(Clone)"));
         Assert.Contains("Copy", DataManager.data.GetLoadableNames());
-        Draw(game, 1, (24, 40));
+        game.Draw(1, (24, 40));
         Assert.Equal(1, Game.Board()[24, 40]);
         game.Do("click Fill");
-        Assert.NotNull(Named("FillPopup(Clone)"));
+        Assert.NotNull(Game.Named("FillPopup(Clone)"));
     }
 
     [Fact]
     public void SavedCAComesBackTheSameAfterARestart() {
-        Game game = Open("Brians Brain");
+        Game game = Game.Open("Brians Brain");
         game.Do("click States", "click Add State", "click Rules", "click Add Rule", "click Board");
-        Draw(game, 3, (20, 40));
+        game.Draw(3, (20, 40));
         game.Do("pinch 540 960 3", "click More", "click Save");
         CASave saved = Game.Manager().GetSaveableData();
 

@@ -31,6 +31,27 @@ public class Game {
         return output;
     }
 
+    public static Game Open(string preset) {
+        Game game = new Game();
+        game.Do("click Load CA", "click " + preset);
+        return game;
+    }
+
+    /// <summary>Enters manual draw mode, picks the brush for a state and touches each cell.</summary>
+    public void Draw(int state, params (int x, int y)[] cells) {
+        if (!Camera.main.GetComponent<CameraScript>().DrawModeForManual) {
+            Do("click Draw");
+        }
+        Do("click BrushOption#" + (state + 1));
+        foreach (var cell in cells) {
+            TouchCell(cell.x, cell.y);
+        }
+    }
+
+    public static GameObject Named(string name) {
+        return All().FirstOrDefault(go => go.name == name);
+    }
+
     public Game Restart() {
         return new Game(DataPath);
     }

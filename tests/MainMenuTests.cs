@@ -5,17 +5,13 @@ using Xunit;
 
 public class MainMenuTests {
 
-    static GameObject Named(string name) {
-        return Game.All().FirstOrDefault(go => go.name == name);
-    }
-
     static string Field() {
         return Game.Find<InputField>().text;
     }
 
     // A choice is marked by its opaque background.
     static bool Marked(string choice) {
-        return Named(choice).transform.GetChild(0).GetComponent<Image>().color.a == 1;
+        return Game.Named(choice).transform.GetChild(0).GetComponent<Image>().color.a == 1;
     }
 
     [Fact]
@@ -30,9 +26,9 @@ public class MainMenuTests {
         game.Do("click Hexagonal", "slide Width 2");
         Assert.Contains("32", Game.Texts());
         game.Do("click New Hexagonal CA");
-        Assert.NotNull(Named("HexCA(Clone)"));
+        Assert.NotNull(Game.Named("HexCA(Clone)"));
         Assert.Equal((32, 80), (Game.Manager().Grid.Width, Game.Manager().Grid.Height));
-        Assert.Equal("SelectedTab", Named("Board").GetComponent<Image>().sprite.name);
+        Assert.Equal("SelectedTab", Game.Named("Board").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
@@ -49,14 +45,14 @@ public class MainMenuTests {
     public void EmptyOrTakenNamesAreRefusedOrConfirmed() {
         Game game = new Game();
         game.Do("click New CA", "type NameField", "click New Square CA");
-        Assert.Null(Named("SquareCA(Clone)"));
-        Assert.NotNull(Named("Properties(Clone)"));
+        Assert.Null(Game.Named("SquareCA(Clone)"));
+        Assert.NotNull(Game.Named("Properties(Clone)"));
 
         game.Do("type NameField Wire World", "slide Height 2", "click New Square CA");
-        Assert.NotNull(Named("ReplacePrompt(Clone)"));
+        Assert.NotNull(Game.Named("ReplacePrompt(Clone)"));
         game.Do("click Cancel");
         Assert.Equal("Wire World", Field());
-        Assert.Equal(2, Named("Height").GetComponent<Slider>().value);
+        Assert.Equal(2, Game.Named("Height").GetComponent<Slider>().value);
 
         game.Do("click New Square CA", "click Replace");
         Assert.Equal((48, 32), (Game.Manager().Grid.Width, Game.Manager().Grid.Height));
@@ -103,7 +99,7 @@ public class MainMenuTests {
         Assert.True(Marked("Auto"));
         Assert.False(Marked("Default"));
         game.Do("click Done");
-        Assert.Null(Named("SettingsPopup(Clone)"));
+        Assert.Null(Game.Named("SettingsPopup(Clone)"));
         Assert.Contains("Load CA", Game.Texts());
 
         game = game.Restart();
