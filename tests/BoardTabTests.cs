@@ -6,6 +6,10 @@ using Xunit;
 
 public class BoardTabTests {
 
+    // A Game of Life blinker in its two phases.
+    static readonly (int, int)[] Row = { (23, 40), (24, 40), (25, 40) };
+    static readonly (int, int)[] Column = { (24, 39), (24, 40), (24, 41) };
+
     static string Sprite(string button) {
         return Game.Named(button).GetComponent<Image>().sprite.name;
     }
@@ -26,20 +30,20 @@ public class BoardTabTests {
     [Fact]
     public void PlayRunsAGameOfLifeBlinkerOneGenerationEachDelay() {
         Game game = Game.Open("Game Of Life");
-        game.Draw(1, (23, 40), (24, 40), (25, 40));
+        game.Draw(1, Row);
         game.Do("click Play");
         Assert.Equal("Pause", Sprite("Play"));
 
         game.Do("wait 0.45");
-        Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+        Assert.Equal(Row, Ones());
         game.Do("wait 0.05");
-        Assert.Equal(new[] { (24, 39), (24, 40), (24, 41) }, Ones());
+        Assert.Equal(Column, Ones());
         game.Do("wait 0.5");
-        Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+        Assert.Equal(Row, Ones());
 
         game.Do("click Play", "wait 2");
         Assert.Equal("Play", Sprite("Play"));
-        Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+        Assert.Equal(Row, Ones());
     }
 
     [Fact]
@@ -97,17 +101,17 @@ public class BoardTabTests {
     [Fact]
     public void FastForwardStepsEveryFrameUntilPressedAgain() {
         Game game = Game.Open("Game Of Life");
-        game.Draw(1, (23, 40), (24, 40), (25, 40));
+        game.Draw(1, Row);
         game.Do("click FastForward");
         Assert.Equal("FastForwardSelected", Sprite("FastForward"));
         Assert.Equal("Pause", Sprite("Play"));
-        Assert.Equal(new[] { (24, 39), (24, 40), (24, 41) }, Ones());
+        Assert.Equal(Column, Ones());
         game.Do("wait 0.015625");
-        Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+        Assert.Equal(Row, Ones());
 
         game.Do("click FastForward", "wait 0.25");
         Assert.Equal("FastForward", Sprite("FastForward"));
-        Assert.Equal(new[] { (23, 40), (24, 40), (25, 40) }, Ones());
+        Assert.Equal(Row, Ones());
 
         game.Do("click FastForward", "click States", "click Board");
         Assert.False(Game.Manager().IsFastForwarding());
