@@ -41,8 +41,11 @@ public class CAGrid : MonoBehaviour {
             return;
         }
         timer += Time.deltaTime;
-        if (manager.IsFastForwarding() || timer >= board.delayTime) {
-            timer = manager.IsFastForwarding() ? 0 : timer - board.delayTime;
+        if (manager.IsFastForwarding()) {
+            timer = 0;
+            Step();
+        } else if (timer >= board.delayTime) {
+            timer -= board.delayTime;
             Step();
         }
     }

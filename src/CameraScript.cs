@@ -48,7 +48,7 @@ public class CameraScript : MonoBehaviour {
             HandleTouches();
         }
         cam.orthographicSize = Mathf.Lerp(FullSize(), closestSize, zoomPercent);
-        transform.position = new Vector3(wPosPercent * BoardWidth(), hPosPercent * manager.Grid.Height, -10);
+        transform.position = new Vector3(wPosPercent * manager.Grid.Width, hPosPercent * manager.Grid.Height, -10);
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public class CameraScript : MonoBehaviour {
     /// </summary>
     void Pan(Vector2 screenDelta) {
         float unitsPerPixel = cam.orthographicSize * 2 / Screen.height;
-        wPosPercent = Mathf.Clamp01(wPosPercent - screenDelta.x * unitsPerPixel / BoardWidth());
+        wPosPercent = Mathf.Clamp01(wPosPercent - screenDelta.x * unitsPerPixel / manager.Grid.Width);
         hPosPercent = Mathf.Clamp01(hPosPercent - screenDelta.y * unitsPerPixel / manager.Grid.Height);
     }
 
@@ -107,10 +107,6 @@ public class CameraScript : MonoBehaviour {
     /// </summary>
     float FullSize() {
         float aspect = (float)Screen.width / Screen.height;
-        return Mathf.Max(manager.Grid.Height / 2f, BoardWidth() / 2f / aspect);
-    }
-
-    float BoardWidth() {
-        return manager.Grid.Width;
+        return Mathf.Max(manager.Grid.Height / 2f, manager.Grid.Width / 2f / aspect);
     }
 }

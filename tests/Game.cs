@@ -57,16 +57,7 @@ public class Game {
     }
 
     public static IEnumerable<GameObject> All() {
-        var stack = new Stack<GameObject>(Host.Roots.Where(r => r.activeSelf).Reverse());
-        while (stack.Count > 0) {
-            GameObject go = stack.Pop();
-            yield return go;
-            for (int i = go.transform.childCount - 1; i >= 0; i--) {
-                if (go.transform.GetChild(i).gameObject.activeSelf) {
-                    stack.Push(go.transform.GetChild(i).gameObject);
-                }
-            }
-        }
+        return Player.Visible(Host.Roots.ToArray(), false);
     }
 
     public static T Find<T>() where T : Component {

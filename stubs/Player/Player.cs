@@ -73,7 +73,7 @@ public class Player {
                     var at = new Vector2(Number(words[i]), Number(words[i + 1]));
                     var from = i > 1 ? new Vector2(Number(words[i - 2]), Number(words[i - 1])) : at;
                     TouchPhase phase = i == 1 ? TouchPhase.Began : i + 2 >= words.Length ? TouchPhase.Ended : TouchPhase.Moved;
-                    Host.SetTouches(new Touch { position = at, deltaPosition = at - from, phase = phase });
+                    Host.SetTouches(Finger(0, at, at - from, phase));
                     Host.RunFrame();
                 }
                 return "";
@@ -149,7 +149,7 @@ public class Player {
     }
 
     // Active objects in screen order; for input, none under a group that blocks no raycasts.
-    static IEnumerable<GameObject> Visible(IEnumerable<GameObject> objects, bool forInput) {
+    public static IEnumerable<GameObject> Visible(IEnumerable<GameObject> objects, bool forInput) {
         foreach (GameObject go in objects) {
             CanvasGroup group = go.GetComponent<CanvasGroup>();
             if (!go.activeSelf || (forInput && group != null && !group.blocksRaycasts)) {
