@@ -80,10 +80,13 @@ public class DataManager : MonoBehaviour {
 			BinaryFormatter bf = new BinaryFormatter();
             // The binder restricts which types the save file may create during deserialization.
             bf.Binder = new SaveDataBinder();
-            // A corrupt file throws here, before the stream is closed.
+            // A corrupt file throws here; the stream is closed all the same.
             FileStream file = File.Open(Application.persistentDataPath + "/CASaves.dat", FileMode.Open);
-            savedData = (List<CASave>)bf.Deserialize(file);
-            file.Close();
+            try {
+                savedData = (List<CASave>)bf.Deserialize(file);
+            } finally {
+                file.Close();
+            }
 		} else {
 			savedData = new List<CASave>();
 		}

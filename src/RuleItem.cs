@@ -187,6 +187,8 @@ public class RuleItem : MonoBehaviour {
     #endregion Setup
 
     public void AddCondition() {
+        // An open list hangs under a row's holder, so it is closed before the rows are destroyed.
+        parentMenu.CloseDropdownIfOpen();
         DestroyConditions();
         parentMenu.AddCondition(ruleIndex);
         // ShowContents sizes from childCount, so it runs after the parent menu has changed the

@@ -89,7 +89,8 @@ public class EditingTests {
         game.Do("click Expand", "click End", "click StateOption#1", "click Add Condition", "click State", "click StateOption#1",
             "click Quantity");
         Assert.Equal(9, Game.All().Count(go => go.name == "Option(Clone)"));
-        game.Do("click 1", "click Add Condition");
+        // Adding a condition while a row's list is open closes the list first.
+        game.Do("click 1", "click Operation", "click Add Condition");
         Assert.NotNull(Game.Named("LogicSlot(Clone)"));
         game.Do("click Logic", "click OR", "click Operation#2");
         Assert.Equal(6, Game.All().Count(go => go.name == "Option(Clone)"));

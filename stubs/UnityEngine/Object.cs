@@ -172,10 +172,16 @@ namespace UnityEngine {
     }
 
     public class Component : Object {
-        public GameObject gameObject { get; internal set; }
+        GameObject owner;
+
+        /// <summary>As in Unity, a destroyed component throws when its object is asked for.</summary>
+        public GameObject gameObject {
+            get => IsDead ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.") : owner;
+            internal set => owner = value;
+        }
         public Transform transform => gameObject.transform;
 
-        internal override bool IsDead => destroyed || ReferenceEquals(gameObject, null) || gameObject.destroyed;
+        internal override bool IsDead => destroyed || ReferenceEquals(owner, null) || owner.destroyed;
 
         public override string name {
             get => gameObject.name;
@@ -185,6 +191,10 @@ namespace UnityEngine {
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+    }
+
+    public class MissingReferenceException : Exception {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component {
