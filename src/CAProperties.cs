@@ -178,8 +178,8 @@ public class CAProperties : MonoBehaviour
     }
 
     /// <summary>
-    /// A visible flag of true makes the image transparent; callers pass the selected state to
-    /// match.
+    /// A visible flag of true makes the image transparent; callers pass true for the choice that is
+    /// not selected, so only the selected one keeps its background.
     /// </summary>
     void SetVisible(Image img, bool visible)
     {
@@ -221,19 +221,19 @@ public class CAProperties : MonoBehaviour
     {
         // Any size other than 8 counts as the von Neumann choice.
         bool useMoores = editData.boardProperties.neighborHoodSize == 8;
-        SetVisible(mooresImage, useMoores);
         var color = useMoores ? selectedColor : unselectedColor;
         mooresImage.transform.GetChild(0).GetComponent<Text>().color = color;
         mooresImage.GetComponent<Image>().color = color;
+        SetVisible(mooresImage, !useMoores);
     }
 
     void SetNeumannButtonColors()
     {
         bool useMoores = editData.boardProperties.neighborHoodSize == 8;
-        SetVisible(neumannImage, !useMoores);
         var color = useMoores ? unselectedColor : selectedColor;
         neumannImage.transform.GetChild(0).GetComponent<Text>().color = color;
         neumannImage.GetComponent<Image>().color = color;
+        SetVisible(neumannImage, useMoores);
     }
 
     void SetupDelayProperty()

@@ -210,7 +210,7 @@ public class TabMenu : MonoBehaviour
   }
 
   public void DrawSettingsPopup() {
-    Destroy(moreOptionsPopup);
+    Destroy(moreOptionsPopup.gameObject);
     manager.Paused = true;
 
     Instantiate(settingsPopupPrefab).GetComponentInChildren<SettingsMenu>().SetupSettingsMenu(manager);
