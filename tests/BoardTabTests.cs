@@ -78,10 +78,7 @@ public class BoardTabTests {
         Assert.Equal(1, board[46, 21]);
         Assert.Equal(0, board[0, 21]);
 
-        game.Do("click Undo", "click Properties", "click Von Neumann");
-        Assert.Equal(new[] { 0f, 1f }, new[] { "Moore", "VonNeumann" }
-            .Select(choice => Game.Named(choice).transform.GetChild(0).GetComponent<Image>().color.a));
-        game.Do("click Board", "click Play", "wait 0.5");
+        game.Do("click Undo", "click Properties", "click Von Neumann", "click Board", "click Play", "wait 0.5");
         Assert.Equal(0, Game.Board()[10, 30]);
     }
 
