@@ -162,7 +162,7 @@ public class CAProperties : MonoBehaviour
     {
 
         bool useHex = editData.boardProperties.isHex;
-        SetVisible(squareImage, useHex);
+        SetTransparent(squareImage, useHex);
         var color = useHex ? unselectedColor : selectedColor;
         squareImage.transform.GetChild(0).GetComponent<Text>().color = color;
         squareImage.transform.GetChild(1).GetComponent<Image>().color = color;
@@ -171,20 +171,19 @@ public class CAProperties : MonoBehaviour
     void SetHexButtonColors()
     {
         bool useHex = editData.boardProperties.isHex;
-        SetVisible(hexImage, !useHex);
+        SetTransparent(hexImage, !useHex);
         var color = useHex ? selectedColor : unselectedColor;
         hexImage.transform.GetChild(0).GetComponent<Text>().color = color;
         hexImage.transform.GetChild(1).GetComponent<Image>().color = color;
     }
 
     /// <summary>
-    /// A visible flag of true makes the image transparent; callers pass true for the choice that is
-    /// not selected, so only the selected one keeps its background.
+    /// Callers pass true for the choice that is not selected, so only the selected one keeps its
+    /// background.
     /// </summary>
-    void SetVisible(Image img, bool visible)
+    void SetTransparent(Image img, bool transparent)
     {
-        Color newColor = (visible) ? new Color(1, 1, 1, 0) : new Color(1, 1, 1, 1);
-        img.color = newColor;
+        img.color = (transparent) ? new Color(1, 1, 1, 0) : new Color(1, 1, 1, 1);
     }
 
     void SetupNeighborhoodProperty()
@@ -224,7 +223,7 @@ public class CAProperties : MonoBehaviour
         var color = useMoores ? selectedColor : unselectedColor;
         mooresImage.transform.GetChild(0).GetComponent<Text>().color = color;
         mooresImage.GetComponent<Image>().color = color;
-        SetVisible(mooresImage, !useMoores);
+        SetTransparent(mooresImage, !useMoores);
     }
 
     void SetNeumannButtonColors()
@@ -233,7 +232,7 @@ public class CAProperties : MonoBehaviour
         var color = useMoores ? unselectedColor : selectedColor;
         neumannImage.transform.GetChild(0).GetComponent<Text>().color = color;
         neumannImage.GetComponent<Image>().color = color;
-        SetVisible(neumannImage, useMoores);
+        SetTransparent(neumannImage, useMoores);
     }
 
     void SetupDelayProperty()

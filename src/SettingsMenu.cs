@@ -54,8 +54,8 @@ public class SettingsMenu : MonoBehaviour {
    }
 
    private void SetAutoButtonColors() {
-      SetVisible(autoImage, !useAutomaticDraw);
-      SetVisible(manualImage, useAutomaticDraw);
+      SetTransparent(autoImage, !useAutomaticDraw);
+      SetTransparent(manualImage, useAutomaticDraw);
       autoImage.transform.GetChild(0).GetComponent<Text>().color = useAutomaticDraw ? selectedColor : unselectedColor;
       manualImage.transform.GetChild(0).GetComponent<Text>().color = useAutomaticDraw ? unselectedColor : selectedColor;
    }
@@ -86,19 +86,18 @@ public class SettingsMenu : MonoBehaviour {
    }
 
    private void SetLargeBoardsButtonColors() {
-      SetVisible(largeBoardsImage, !allowLargeBoards);
-      SetVisible(defaultBoardsImage, allowLargeBoards);
+      SetTransparent(largeBoardsImage, !allowLargeBoards);
+      SetTransparent(defaultBoardsImage, allowLargeBoards);
       largeBoardsImage.transform.GetChild(0).GetComponent<Text>().color = allowLargeBoards ? selectedColor : unselectedColor;
       defaultBoardsImage.transform.GetChild(0).GetComponent<Text>().color = allowLargeBoards ? unselectedColor : selectedColor;
    }
 
    /// <summary>
-   /// A visible value of true sets alpha to 0, so callers pass the inverse of the selection: the
-   /// selected option's image is shown at full alpha.
+   /// Callers pass the inverse of the selection: the selected option's image is shown at full
+   /// alpha.
    /// </summary>
-   private void SetVisible(Image img, bool visible) {
-      Color c = visible ? new Color(1, 1, 1, 0) : new Color(1, 1, 1, 1);
-      img.color = c;
+   private void SetTransparent(Image img, bool transparent) {
+      img.color = transparent ? new Color(1, 1, 1, 0) : new Color(1, 1, 1, 1);
    }
 
    private void DoneButtonClicked() {
