@@ -29,7 +29,7 @@ public class CASave {
 	public CASave(string name, int chunkCount0, int chunkCount1, bool isHex) {
 		saveName = name;
 		// Seeded from the current milliseconds, giving a value from 0 to 999000 in steps of 1000.
-		currColorCounter = System.DateTime.Now.Millisecond * 1000; ;
+		currColorCounter = System.DateTime.Now.Millisecond * 1000;
 		rules = new List<RuleSave>();
 		states = new List<StateSave>();
         // all CA's need a state to represent an unused cell / tile
@@ -38,7 +38,7 @@ public class CASave {
         boardProperties = new BoardProperties();
         // Reads the preference when created, so later changes to LargeBoards do not resize
         // existing saves.
-        bool largeBoards = PlayerPrefs.GetInt("LargeBoards") == 1 ? true : false;
+        bool largeBoards = PlayerPrefs.GetInt("LargeBoards") == 1;
 
         boardProperties.isLargeBoard = largeBoards;
 
@@ -57,8 +57,7 @@ public class CASave {
     }
 
     void AddEmptyState() {
-        StateSave emptyState;
-        emptyState = new StateSave();
+        StateSave emptyState = new StateSave();
         emptyState.name = "Empty";
         emptyState.r = 0.5f;
         emptyState.g = 0.5f;

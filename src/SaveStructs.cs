@@ -27,10 +27,10 @@ public struct ConditionSave {
 [System.Serializable]
 public struct StateSave {
   public string name;
-  public float r, g, b;
   /// <summary>
   /// Per-state colour is kept as separate channels.
   /// </summary>
+  public float r, g, b;
   public int maxAge;
 }
 

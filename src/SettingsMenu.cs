@@ -62,7 +62,7 @@ public class SettingsMenu : MonoBehaviour {
 
    private void SetupLargeBoardsSetting() {
       // A missing key reads as 0, so large boards are off until chosen.
-      allowLargeBoards = PlayerPrefs.GetInt("LargeBoards") == 1 ? true : false;
+      allowLargeBoards = PlayerPrefs.GetInt("LargeBoards") == 1;
 
       Transform option = transform.GetChild(2).GetChild(1);
 
