@@ -52,7 +52,7 @@ public class BrushOptionPanel : MonoBehaviour
             selectedIndicator = Instantiate(selectedIndicatorPrefab, transform).transform;
         }
         selectedIndicator.position = brushOptions[i].transform.position;
-        selectedIndicator.transform.SetParent(brushOptions[i].transform);
+        selectedIndicator.SetParent(brushOptions[i].transform);
         PickBestIndicatorColor(i);
     }
 

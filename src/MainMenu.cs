@@ -40,23 +40,23 @@ public class MainMenu : MonoBehaviour, ISaveReplacer {
    private void DrawMainButtons() {
       newButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       newButton.GetComponentInChildren<Text>().text = "New CA";
-      newButton.GetComponent<Button>().onClick.AddListener(OpenSubMenu);
+      newButton.onClick.AddListener(OpenSubMenu);
 
       loadButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       loadButton.GetComponentInChildren<Text>().text = "Load CA";
-      loadButton.GetComponent<Button>().onClick.AddListener(Load);
+      loadButton.onClick.AddListener(Load);
 
       instructionsButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       instructionsButton.GetComponentInChildren<Text>().text = "Instructions";
-      instructionsButton.GetComponent<Button>().onClick.AddListener(OpenInstructions);
+      instructionsButton.onClick.AddListener(OpenInstructions);
 
       settingsButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       settingsButton.GetComponentInChildren<Text>().text = "Settings";
-      settingsButton.GetComponent<Button>().onClick.AddListener(OpenSettings);
+      settingsButton.onClick.AddListener(OpenSettings);
 
       quitButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       quitButton.GetComponentInChildren<Text>().text = "Quit";
-      quitButton.GetComponent<Button>().onClick.AddListener(() => {
+      quitButton.onClick.AddListener(() => {
          Application.Quit();
       });
    }
@@ -118,11 +118,11 @@ public class MainMenu : MonoBehaviour, ISaveReplacer {
 
       newButton = Instantiate(buttonPrefab, buttonHolder).GetComponent<Button>();
       newButton.GetComponentInChildren<Text>().text = newData.boardProperties.isHex ? "New Hexagonal CA" : "New Square CA";
-      newButton.GetComponent<Button>().onClick.AddListener(TryNewCA);
+      newButton.onClick.AddListener(TryNewCA);
 
       cancelButton = Instantiate(buttonPrefab, buttonHolder).GetComponent<Button>();
       cancelButton.GetComponentInChildren<Text>().text = "Cancel";
-      cancelButton.GetComponent<Button>().onClick.AddListener(CloseSubMenu);
+      cancelButton.onClick.AddListener(CloseSubMenu);
 
       return buttonHolder;
    }

@@ -20,11 +20,11 @@ public class ReplacePrompt : MonoBehaviour {
       Button replaceButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       replaceButton.GetComponentInChildren<Text>().text = "Replace";
       replaceButton.image.sprite = redButtonSprite;
-      replaceButton.GetComponent<Button>().onClick.AddListener(Confirm);
+      replaceButton.onClick.AddListener(Confirm);
 
       Button cancelButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       cancelButton.GetComponentInChildren<Text>().text = "Cancel";
-      cancelButton.GetComponent<Button>().onClick.AddListener(Cancel);
+      cancelButton.onClick.AddListener(Cancel);
    }
 
    /// <summary>

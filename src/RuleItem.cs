@@ -128,7 +128,7 @@ public class RuleItem : MonoBehaviour {
         // contents[i] must be the row for condition i. The add button is appended after the
         // conditions, and the logic button is never put in contents.
         for (int i = 0; i < rule.conditions.Count; i++) {
-            GameObject go = Instantiate(conditionPrefab, conditionHolder.transform);
+            GameObject go = Instantiate(conditionPrefab, conditionHolder);
             contents.Add(go);
             SetConditionItem(i, rule.conditions[i]);
             SetConditionListeners(i, rule.conditions[i]);
@@ -177,7 +177,7 @@ public class RuleItem : MonoBehaviour {
     }
 
     private void SetupAddConditionButton() {
-        GameObject go = Instantiate(newConditionButtonPrefab, conditionHolder.transform);
+        GameObject go = Instantiate(newConditionButtonPrefab, conditionHolder);
         Button b = go.GetComponentInChildren<Button>();
         b.GetComponentInChildren<Text>().text = "Add Condition";
         b.onClick.AddListener(AddCondition);
@@ -258,7 +258,7 @@ public class RuleItem : MonoBehaviour {
             parentMenu.CloseDropdownIfOpen();
             dropdownButtonIndex = buttonIndex;
             dropdownConditionIndex = conditionIndex;
-            dropdownHolder = button.transform.parent.GetChild(1);
+            dropdownHolder = button.parent.GetChild(1);
             // List kinds: 0 state names with colours, 1 logic, 2 operation, 3 quantity.
             if (buttonIndex == 2) {
                 SpawnDropdownItems(dropdownHolder, 1);

@@ -49,7 +49,7 @@ public class RuleMenu : MonoBehaviour
     private void SpawnNewItem(int i)
     {
         RuleItem item = Instantiate(ruleItemPrefab, transform).GetComponent<RuleItem>();
-        item.GetComponent<RuleItem>().SetupItem(data.rules[i], i, this);
+        item.SetupItem(data.rules[i], i, this);
 
         // Copies the index so each closure keeps its own value instead of sharing the loop
         // variable.
@@ -147,7 +147,7 @@ public class RuleMenu : MonoBehaviour
     {
         UpdateValue(selection, ruleIndex, buttonIndex, conditionIndex);
         // The rule is re-read from data, because UpdateValue writes a copy back into the list.
-        items[ruleIndex].GetComponent<RuleItem>().updateRule(data.rules[ruleIndex]);
+        items[ruleIndex].updateRule(data.rules[ruleIndex]);
         CloseDropdownIfOpen();
     }
 

@@ -40,7 +40,7 @@ public class SavePopup : MonoBehaviour, ISaveReplacer {
 
       cancelButton = Instantiate(buttonPrefab, transform).GetComponent<Button>();
       cancelButton.GetComponentInChildren<Text>().text = "Cancel";
-      cancelButton.GetComponent<Button>().onClick.AddListener(CancelSave);
+      cancelButton.onClick.AddListener(CancelSave);
    }
 
    public void SaveNameChanged(string s) {

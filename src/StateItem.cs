@@ -46,10 +46,10 @@ public class StateItem : MonoBehaviour
     //control visible elements
     void SetupNameField()
     {
-        textField = transform.GetChild(0).transform.GetChild(0).GetChild(0).GetComponent<InputField>();
+        textField = transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<InputField>();
         textField.text = state.name;
-        textField.GetComponent<InputField>().onValueChanged.AddListener(UpdateName);
-        transform.GetChild(0).transform.GetChild(0).GetChild(1).GetComponent<Button>().onClick.AddListener(OpenKeyboard);
+        textField.onValueChanged.AddListener(UpdateName);
+        transform.GetChild(0).GetChild(0).GetChild(1).GetComponent<Button>().onClick.AddListener(OpenKeyboard);
     }
 
     void OpenKeyboard()
@@ -110,7 +110,7 @@ public class StateItem : MonoBehaviour
         UpdateSliderColor(colorIndex);
         // The listener is added after the value is set, so setup does not write the state back to
         // the menu.
-        colorSliders[colorIndex].GetComponent<Slider>().onValueChanged.AddListener((float v) => { ColorChanged(delegateIndexs[colorIndex]); });
+        colorSliders[colorIndex].onValueChanged.AddListener((float v) => { ColorChanged(delegateIndexs[colorIndex]); });
     }
 
     void UpdateSliderColor(int colorIndex)

@@ -68,7 +68,7 @@ public class StateMenu : MonoBehaviour
     {
         StateItem item = Instantiate(expandableStatePrefab, transform, false).GetComponent<StateItem>();
         // Relies on the item not yet being in items, so items.Count is the new state's index.
-        item.GetComponent<StateItem>().SetupItem(data.states[items.Count], items.Count);
+        item.SetupItem(data.states[items.Count], items.Count);
         var index = items.Count;
         item.transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.AddListener(() => { RemoveState(index); });
         return item;
@@ -149,7 +149,7 @@ public class StateMenu : MonoBehaviour
     {
         for (int i = removedColorIndex; i < items.Count; i++)
         {
-            items[i].GetComponent<StateItem>().UpdateIndex(i);
+            items[i].UpdateIndex(i);
             var newIndex = i;
             items[i].transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.RemoveAllListeners();
             items[i].transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.AddListener(() => { RemoveState(newIndex); });
