@@ -128,9 +128,7 @@ public class BoardMenu : MonoBehaviour
         if(camScript.DrawAllowed)
         {
             camScript.DrawAllowed = false;
-            GameObject fillMenu = Instantiate(fillMenuPrefab);
-            FillMenu fillmenu = fillMenu.GetComponentInChildren<FillMenu>();
-            fillmenu.PopulateFillMenu(manager);
+            Instantiate(fillMenuPrefab).GetComponentInChildren<FillMenu>().PopulateFillMenu(manager);
         }
     }
 

@@ -31,10 +31,7 @@ public class BrushOptionPanel : MonoBehaviour
     {
         brushOptions[i] = Instantiate(brushOptionPrefab, transform, false);
         brushOptions[i].GetComponent<Image>().color = colors[i];
-        // A for loop shares one variable across iterations, so each listener captures its own
-        // copy.
-        int index = i;
-        brushOptions[i].GetComponent<Button>().onClick.AddListener(delegate { OptionSelected(index); });
+        brushOptions[i].GetComponent<Button>().onClick.AddListener(delegate { OptionSelected(i); });
     }
 
     public void OptionSelected(int i)

@@ -163,11 +163,10 @@ public class RuleItem : MonoBehaviour {
                   quantButton = contents[i].transform.GetChild(2).GetChild(0);
         // Indices are fixed at draw time, so after a removal the rows must be redrawn for later
         // rows to point at the right condition.
-        int index = i, opIndex = i, quantIndex = i, condIndex = i;
-        stateButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(3, index, stateButton); });
-        opButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(4, opIndex, opButton); });
-        quantButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(5, quantIndex, quantButton); });
-        contents[i].transform.GetChild(3).GetComponent<Button>().onClick.AddListener(delegate { RemoveCondition(condIndex); });
+        stateButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(3, i, stateButton); });
+        opButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(4, i, opButton); });
+        quantButton.GetComponent<Button>().onClick.AddListener(delegate { OpenDropDown(5, i, quantButton); });
+        contents[i].transform.GetChild(3).GetComponent<Button>().onClick.AddListener(delegate { RemoveCondition(i); });
     }
 
     private void SetupLogicButton(int logicIndex) {

@@ -51,12 +51,9 @@ public class RuleMenu : MonoBehaviour
         RuleItem item = Instantiate(ruleItemPrefab, transform).GetComponent<RuleItem>();
         item.SetupItem(data.rules[i], i, this);
 
-        // Copies the index so each closure keeps its own value instead of sharing the loop
-        // variable.
-        var index = i;
         // Child 5 of the first child is taken to be the remove button; a prefab reorder breaks
         // this path.
-        item.transform.GetChild(0).GetChild(5).GetComponent<Button>().onClick.AddListener(() => { RemoveRule(index); });
+        item.transform.GetChild(0).GetChild(5).GetComponent<Button>().onClick.AddListener(() => { RemoveRule(i); });
         items.Add(item);
     }
 
@@ -105,8 +102,7 @@ public class RuleMenu : MonoBehaviour
     void UpdateListener(int i)
     {
         items[i].transform.GetChild(0).GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
-        var newIndex = i;
-        items[i].transform.GetChild(0).GetChild(5).GetComponent<Button>().onClick.AddListener(() => { RemoveRule(newIndex); });
+        items[i].transform.GetChild(0).GetChild(5).GetComponent<Button>().onClick.AddListener(() => { RemoveRule(i); });
         items[i].UpdateIndexs(i);
     }
 

@@ -28,8 +28,7 @@ public class StateMenu : MonoBehaviour
 
         for (int i = 0; i < data.states.Count; i++)
         {
-            var item = SpawnNewItem();
-            items.Add(item);
+            items.Add(SpawnNewItem());
         }
         addButton.onClick.AddListener(NewItem);
     }
@@ -59,8 +58,7 @@ public class StateMenu : MonoBehaviour
         // The counter is saved in the data, so hues go on from where they stopped across sessions,
         // e.g. counter 2 gives hue 0.236.
         var hue = (data.currColorCounter++ * goldenRatio) % 1;
-        var colorOut = Color.HSVToRGB(hue, .5f, 1.0f);
-        return colorOut;
+        return Color.HSVToRGB(hue, .5f, 1.0f);
     }
 
 

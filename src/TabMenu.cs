@@ -67,11 +67,9 @@ public class TabMenu : MonoBehaviour
   }
 
   void DrawTab(int i) {
-    // Copy the loop variable so each listener keeps its own tab index.
-    int index = i;
     Transform tab = transform.GetChild(i + 1);
     tab.GetComponent<Button>().onClick.AddListener(() => {
-      this.TabClicked(index);
+      this.TabClicked(i);
     });
     tab.GetComponent<Button>().image.sprite = currTabOpen == i ? selectedTab : unselectedTab;
     tab.GetComponent<LayoutElement>().minHeight = currTabOpen == i ? selectedTabMinH : unselectedTabMinH;
