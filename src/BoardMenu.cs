@@ -48,16 +48,16 @@ public class BoardMenu : MonoBehaviour
     {
         // Child 1 is the button row: undo 0, play 1, fast forward 2, fill 3. The draw mode button
         // is added to the same row.
-        Transform transform = caOptionsPanel.transform.GetChild(1);
-        transform.GetChild(0).GetComponent<Button>().onClick.AddListener(Revert);                                                           //Undo Button
-        playButton = transform.GetChild(1).GetComponent<Button>();                                                                          //Play button
+        Transform buttonRow = caOptionsPanel.transform.GetChild(1);
+        buttonRow.GetChild(0).GetComponent<Button>().onClick.AddListener(Revert);                                                           //Undo Button
+        playButton = buttonRow.GetChild(1).GetComponent<Button>();                                                                          //Play button
         playButton.onClick.AddListener(delegate
         {
             manager.Paused = !manager.Paused;
         });                                                                                                                                 
-        fastForwardButton = transform.GetChild(2).GetComponent<Button>();                                                                   //Fast forward button
+        fastForwardButton = buttonRow.GetChild(2).GetComponent<Button>();                                                                   //Fast forward button
         fastForwardButton.onClick.AddListener(ToggleFastForward);
-        transform.GetChild(3).GetComponent<Button>().onClick.AddListener(Fill);                                                             //Fill button
+        buttonRow.GetChild(3).GetComponent<Button>().onClick.AddListener(Fill);                                                             //Fill button
         SetBrushOptionsVisible();
         SpawnDrawModeButton();
     }
@@ -103,12 +103,12 @@ public class BoardMenu : MonoBehaviour
 
     private void SetBrushOptionsVisible()
     {
-        bool IsVisible = camScript.DrawModeForManual;
+        bool isVisible = camScript.DrawModeForManual;
         // Alpha alone would leave the hidden options catching touches, so raycasts and interaction
         // are switched off too.
-        brushOptionsGroup.alpha = IsVisible ? 1 : 0;
-        brushOptionsGroup.blocksRaycasts = IsVisible;
-        brushOptionsGroup.interactable = IsVisible;
+        brushOptionsGroup.alpha = isVisible ? 1 : 0;
+        brushOptionsGroup.blocksRaycasts = isVisible;
+        brushOptionsGroup.interactable = isVisible;
     }
 
     public void UpdatePlaySprite()
