@@ -292,15 +292,15 @@ public class RuleItem : MonoBehaviour {
         scrollView = GetScrollView(drawFromBottom);
         Transform content = scrollView.transform.GetChild(0).GetChild(0);
         if (drawFromBottom) {
-            DrawFromTop(content, dropdownIndex);
+            DrawReversed(content, dropdownIndex);
         }
         else {
-            DrawFromBottom(content, dropdownIndex);
+            DrawInOrder(content, dropdownIndex);
         }
         dropdownOpen = true;
     }
 
-    private void DrawFromBottom(Transform content, int dropdownIndex) {
+    private void DrawInOrder(Transform content, int dropdownIndex) {
         dropdownButtons = new Button[GetDropdownLength(dropdownIndex)];
         for (int i = 0; i < dropdownButtons.Length; i++) {
             dropdownButtons[i] = Instantiate(GetDropdownPrefab(dropdownIndex), content).GetComponent<Button>();
@@ -310,7 +310,7 @@ public class RuleItem : MonoBehaviour {
         }
     }
 
-    private void DrawFromTop(Transform content, int dropdownIndex) {
+    private void DrawReversed(Transform content, int dropdownIndex) {
         dropdownButtons = new Button[GetDropdownLength(dropdownIndex)];
         // Creating items last to first reverses their child order, while dropdownButtons[i] and
         // SelectItem(i) still mean option i.
