@@ -222,7 +222,6 @@ public class CAProperties : MonoBehaviour
         bool useMoores = editData.boardProperties.neighborHoodSize == 8;
         var color = useMoores ? selectedColor : unselectedColor;
         mooresImage.transform.GetChild(0).GetComponent<Text>().color = color;
-        mooresImage.color = color;
         SetTransparent(mooresImage, !useMoores);
     }
 
@@ -231,7 +230,6 @@ public class CAProperties : MonoBehaviour
         bool useMoores = editData.boardProperties.neighborHoodSize == 8;
         var color = useMoores ? unselectedColor : selectedColor;
         neumannImage.transform.GetChild(0).GetComponent<Text>().color = color;
-        neumannImage.color = color;
         SetTransparent(neumannImage, useMoores);
     }
 
